@@ -90,6 +90,21 @@ namespace AppSettings_CS.Tests
             Assert.Equal( new string[] { "blue", "round" }, seen );
         }
 
+        [Fact]
+        public void ShippedConfigListsItsExampleAndRegistersTheCustomSection()
+        {
+            File.Copy( Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "Shipped.config" ), ConfigFile, true );
+            string[] seen = Run( () =>
+            {
+                Form1 form = Start();
+                NameValueCollection section = (NameValueCollection) System.Configuration.ConfigurationSettings.GetConfig( "customSettings" );
+                Report( Keys( form ), Read( form ), section["Greeting"] );
+                form.Close();
+            } );
+            Assert.Equal( new string[] { "Greeting", "Hello from appSettings", "Hello from customSettings" }, seen );
+            Assert.Equal( 2, Saved().Split( ' ' ).Length );
+        }
+
         static string[] Run( CrossAppDomainDelegate steps )
         {
             AppDomainSetup setup = new AppDomainSetup();
