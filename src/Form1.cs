@@ -127,6 +127,9 @@ namespace AppSettings_CS
 			// Writes the configuration file beside the executable; the saved keys then also appear
 			// in the list on the next run.
 			string fn = System.Reflection.Assembly.GetExecutingAssembly().Location + ".config";
+			// Without the file there is nothing to save into.
+			if (!System.IO.File.Exists( fn ))
+				return;
 			System.Xml.XmlDocument dom = new System.Xml.XmlDocument();
 			// Stops the loader from fetching external resources referenced by the file.
 			dom.XmlResolver = null;
@@ -138,6 +141,9 @@ namespace AppSettings_CS
 			// Without an appSettings section nothing is saved.
 			if  (parentNode == null)
 				return;
+
+			// A minimized window's own place and size are not the ones to restore: save its normal bounds.
+			System.Drawing.Rectangle bounds = (this.WindowState == FormWindowState.Normal) ? this.Bounds : this.RestoreBounds;
 
 			// save last position
 			XPath = "configuration/appSettings/add[@key='LastLeftTopPosition']";
@@ -158,7 +164,7 @@ namespace AppSettings_CS
 				parentNode.AppendChild(chNode);
 			}
 			// Left before Top, matching the order ReadAndApplySettings parses.
-			chNode.Attributes["value"].Value = string.Format("{0},{1}",this.Left,this.Top);
+			chNode.Attributes["value"].Value = string.Format("{0},{1}",bounds.Left,bounds.Top);
 
 			// save last size
 			XPath = "configuration/appSettings/add[@key='LastSize']";
@@ -175,7 +181,7 @@ namespace AppSettings_CS
 				chNode.Attributes.SetNamedItem( attr );
 				parentNode.AppendChild(chNode);
 			}
-			chNode.Attributes["value"].Value = string.Format("{0},{1}",this.Width,this.Height);
+			chNode.Attributes["value"].Value = string.Format("{0},{1}",bounds.Width,bounds.Height);
 			
 			dom.Save( fn );
 		}

@@ -57,7 +57,7 @@ namespace AppSettings_CS.Tests
         }
 
         [Fact]
-        public void WithoutTheKeysOrTheSectionNothingIsAppliedOrSaved()
+        public void WithoutTheKeysTheSectionOrTheFileNothingIsAppliedOrSaved()
         {
             const string config = "<configuration></configuration>";
             File.WriteAllText( ConfigFile, config );
@@ -75,6 +75,10 @@ namespace AppSettings_CS.Tests
             } );
             Assert.Equal( new string[] { new Point( 33, 44 ).ToString(), "True", "" }, seen );
             Assert.Equal( config, File.ReadAllText( ConfigFile ) );
+
+            File.Delete( ConfigFile );
+            Run( () => Start().Close() );
+            Assert.False( File.Exists( ConfigFile ) );
         }
 
         [Fact]
